@@ -131,9 +131,9 @@ namespace Central.Linq
 
             if (other.FieldDefinitions != null && FieldDefinitions != null)
             {
-                // Both sequences are sorted before comparing so that field order does not matter;
-                // sorting relies on the default comparer for the element type.
-                if (!other.FieldDefinitions.OrderBy(o => o).SequenceEqual(FieldDefinitions.OrderBy(o => o)))
+                // Both sides must hold as many fields and each of the other's must be found here,
+                // so that field order does not matter and no comparer is needed.
+                if (other.FieldDefinitions.Count() != FieldDefinitions.Count() || !other.FieldDefinitions.All(f => FieldDefinitions.Contains(f)))
                 {
                     return false;
                 }

@@ -192,9 +192,9 @@ namespace Central.Linq
 
             if (other.FilterDefinitions != null && FilterDefinitions != null)
             {
-                // Both sequences are sorted before comparing so that order does not matter; the
-                // sorting relies on the default comparer for the element type.
-                if (!other.FilterDefinitions.OrderBy(o => o).SequenceEqual(FilterDefinitions.OrderBy(o => o)))
+                // Both sides must hold as many items and each of the other's must be found here,
+                // so that order does not matter and no comparer is needed.
+                if (other.FilterDefinitions.Count() != FilterDefinitions.Count() || !other.FilterDefinitions.All(f => FilterDefinitions.Contains(f)))
                 {
                     return false;
                 }
@@ -202,7 +202,7 @@ namespace Central.Linq
 
             if (other.ChildFilterDefinitions != null && ChildFilterDefinitions != null)
             {
-                if (!other.ChildFilterDefinitions.OrderBy(o => o).SequenceEqual(ChildFilterDefinitions.OrderBy(o => o)))
+                if (other.ChildFilterDefinitions.Count() != ChildFilterDefinitions.Count() || !other.ChildFilterDefinitions.All(c => ChildFilterDefinitions.Contains(c)))
                 {
                     return false;
                 }
@@ -433,9 +433,8 @@ namespace Central.Linq
                         if (predicate.Contains("[Value]"))
                         {
                             predicate = predicate.Replace("[Value]", "@" + indexPar.ToString(CultureInfo.CurrentCulture));
-                            // The index advances even when Add skips the value as null or as a
-                            // duplicate already in the list, so from then on placeholder numbers
-                            // and value positions may not line up.
+                            // Add keeps nulls and repeats, so the value list stays in line with
+                            // the placeholder numbers.
                             predicateDef.Add(f.Value);
                             ++indexPar;
                         }

@@ -116,22 +116,14 @@ namespace Central.Linq
         /// </param>
         public void Add(object filterValue)
         {
-            if (filterValue == null)
-            {
-                return;
-            }
-
             if (Values == null)
             {
                 Values = new Collection<object>();
             }
 
-            // Duplicate and null values are not added, so the manager's placeholder index can run
-            // ahead of the value list when filters repeat a value.
-            if (!Values.Contains(filterValue))
-            {
-                Values.Add(filterValue);
-            }
+            // Null and repeated values are added too, so each placeholder of the manager has its
+            // own value at its own position.
+            Values.Add(filterValue);
         }
 
         /// <summary>
