@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Web.Mvc;
 
@@ -50,7 +52,7 @@ namespace Calabonga.Mvc.Extensions
                     {
                         stringBuilder.Append("<Query>" + txt + "</Query>");
                         stringBuilder.Append("<Section>");
-                        foreach (var item in _items)
+                        foreach (var item in _items.Where(x => x.Title.IndexOf(_term, StringComparison.OrdinalIgnoreCase) >= 0))
                             stringBuilder.Append("<Item><Text>" + item.Title + "</Text><Description>" + item.Description +
                                                  "</Description><Url>" + item.Url + "</Url></Item>");
                         stringBuilder.Append("</Section>");
