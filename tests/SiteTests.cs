@@ -34,7 +34,7 @@ namespace Central.Tests
             Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             process = Process.Start(new ProcessStartInfo("bash", "example/run.sh " + new Uri(Url).Port) { WorkingDirectory = root, UseShellExecute = false });
-            for (DateTime deadline = DateTime.UtcNow.AddMinutes(3); ; Thread.Sleep(500))
+            for (DateTime deadline = DateTime.UtcNow.AddMinutes(3); DateTime.UtcNow < deadline && !process.HasExited; Thread.Sleep(500))
             {
                 try
                 {
@@ -43,10 +43,13 @@ namespace Central.Tests
                         return;
                     }
                 }
-                catch (AggregateException) when (DateTime.UtcNow < deadline && !process.HasExited)
+                catch (AggregateException)
                 {
                 }
             }
+
+            Dispose();
+            throw new InvalidOperationException("The example site did not start at " + Url);
         }
 
         public string Url { get; private set; }
