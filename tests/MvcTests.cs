@@ -61,7 +61,7 @@ namespace Central.Tests
         private static int[] Ids(LogicalOperator logicalOperator, params FilterDefinition[] filters)
         {
             var fields = new FieldManager();
-            foreach (string name in new[] { "Id", "Qty", "Added", "InStock", "Status" })
+            foreach (string name in new[] { "Id", "Qty", "Price", "Weight", "Added", "InStock", "Status" })
             {
                 fields.Add(new FieldDefinition(name));
             }
@@ -87,6 +87,12 @@ namespace Central.Tests
 
             Assert.Equal(new[] { 1, 2, 3, 5 }, Ids(LogicalOperator.Or, qty, status));
             Assert.Equal(new[] { 1 }, Ids(LogicalOperator.And, added, inStock));
+            var price = Posted("Price", FilterOperator.IsGreaterThan, "8");
+            var weight = Posted("Weight", FilterOperator.IsGreaterThanOrEqualTo, "2.5");
+            Assert.Equal(8m, price.Value);
+            Assert.Equal(new[] { 3, 4 }, Ids(LogicalOperator.And, price));
+            Assert.Equal(new[] { 2, 3 }, Ids(LogicalOperator.And, weight));
+            Assert.Throws<FormatException>(() => Posted("Price", FilterOperator.IsGreaterThan, "abc"));
             Assert.Equal("Name.Contains(@0)", new FilterManager(LogicalOperator.And, new Collection<FilterDefinition> { name }).Predicate.Where);
 
             Assert.Equal(14, InfoHelper.ApplicableFilterOperators<Product>("Name").Count);

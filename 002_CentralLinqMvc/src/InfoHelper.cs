@@ -38,9 +38,13 @@ namespace Central.Linq.Mvc
             {
                 value = System.Convert.ToInt32(filterParamValue);
             }
-            else if (fieldType == typeof(decimal) || fieldType == typeof(float))
+            else if (fieldType == typeof(decimal))
             {
                 value = Convert.ToDecimal(filterParamValue);
+            }
+            else if (fieldType == typeof(float))
+            {
+                value = Convert.ToSingle(filterParamValue);
             }
             else if (fieldType == typeof(DateTime))
             {
@@ -68,7 +72,7 @@ namespace Central.Linq.Mvc
         }
         /// <summary>
         /// Finds the public property of T named by the part before any pipe, with a case-sensitive
-        /// match. Primitives, string and DateTime come back as they are; any other type comes back
+        /// match. Primitives, string, decimal and DateTime come back as they are; any other type comes back
         /// as its base type, so an enum gives typeof(Enum).
         /// </summary>
         public static Type GetFieldType<T>(string fieldname) where T : IPrepareable
@@ -81,7 +85,7 @@ namespace Central.Linq.Mvc
             // it, so the name must match a property exactly.
             PropertyInfo result = properties.SingleOrDefault(x => x.Name.Equals(findFieldName));
             Type findedType = null;
-            if (result.PropertyType.IsPrimitive || result.PropertyType.Name.Equals("String") ||   result.PropertyType.Equals(typeof(DateTime)))
+            if (result.PropertyType.IsPrimitive || result.PropertyType.Name.Equals("String") ||   result.PropertyType.Equals(typeof(DateTime)) || result.PropertyType.Equals(typeof(decimal)))
             {
                 findedType = result.PropertyType;
             }
