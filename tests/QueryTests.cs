@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Central.Linq;
@@ -53,13 +54,24 @@ namespace Central.Tests
         {
             var fields = new FieldManager();
             fields.Add(new FieldDefinition("Id"));
+            fields.Add(new FieldDefinition("Id"));
             fields.Add(new FieldDefinition("Price * 2", "Twice"));
+            var fee = new FieldDefinition("Price + @0", "Fee");
+            fee.Add(1m);
+            var more = new FieldDefinition("Qty + @0 + @1", "More");
+            more.Add(100);
+            more.Add(100);
+            fields.Add(fee);
+            fields.Add(more);
             var filters = new FilterManager();
             filters.Add(new FilterDefinition("Twice", FilterOperator.IsGreaterThan, 20m));
 
             var rows = Product.All().PrepareQuery(new QueryParams(filters, null) { Fields = fields }).Cast<object>().ToList();
 
             Assert.Equal(new[] { 24m, 40m }, rows.Select(r => (decimal)r.GetType().GetProperty("Twice").GetValue(r)));
+            Assert.Equal(new[] { 209, 202 }, rows.Select(r => (int)r.GetType().GetProperty("More").GetValue(r)));
+            Assert.Equal(4, fields.FieldDefinitions.Count());
+            Assert.Single(new HashSet<FieldManager> { fields, new FieldManager(new Collection<FieldDefinition>(fields.FieldDefinitions.Reverse().ToList())) });
         }
 
         [Fact]
@@ -130,6 +142,13 @@ namespace Central.Tests
 
             Assert.Equal(2, root.Count);
             Assert.Equal(new[] { 1, 2, 3, 4 }, Ids(new QueryParams(root, null)));
+
+            var first = Child(new FilterDefinition("Qty", FilterOperator.IsGreaterThan, 8));
+            var second = Child(new FilterDefinition("Qty", FilterOperator.IsGreaterThan, 8));
+            Assert.Single(new HashSet<FilterManager> { first, second });
+            first.PredicateDefinition = new FilterPredicate();
+            second.PredicateDefinition = new FilterPredicate();
+            Assert.Single(new HashSet<FilterManager> { first, second });
         }
 
         private static FilterManager Child(params FilterDefinition[] filters)

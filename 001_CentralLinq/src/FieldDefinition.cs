@@ -111,9 +111,8 @@ namespace Central.Linq
                 return false;
             }
 
-            // Name and Expression are both dereferenced on the other instance, so equality expects
-            // both to be set on each side.
-            return other.Name.Equals(Name) && other.Expression.Equals(Expression);
+            // Name and Expression may be unset on either side; an unset one equals only an unset one.
+            return string.Equals(other.Name, Name) && string.Equals(other.Expression, Expression);
         }
 
         /// <summary>
@@ -126,7 +125,7 @@ namespace Central.Linq
         {
             // The hash combines Name and Expression, so changing either while the instance sits in
             // a hashed collection leaves it filed under the old hash.
-            return Name.GetHashCode() ^ Expression.GetHashCode();
+            return (Name ?? string.Empty).GetHashCode() ^ (Expression ?? string.Empty).GetHashCode();
         }
 
         /// <summary>
@@ -137,26 +136,15 @@ namespace Central.Linq
         /// </param>
         public void Add(object expressionValue)
         {
-            // Null values are ignored rather than stored, so a null can never take a placeholder
-            // slot.
-            if (expressionValue == null)
-            {
-                return;
-            }
-
-            // The collection is created lazily, so Values stays null until the first non-null
-            // value arrives.
+            // The collection is created lazily, so Values stays null until the first value arrives.
             if (Values == null)
             {
                 Values = new Collection<object>();
             }
 
-            // A value already present is not added again, so two equal values share one slot and
-            // the count drops by one.
-            if (!Values.Contains(expressionValue))
-            {
-                Values.Add(expressionValue);
-            }
+            // Null and repeated values are added too, so each placeholder of the expression has its
+            // own value at its own position.
+            Values.Add(expressionValue);
         }
 
         /// <summary>

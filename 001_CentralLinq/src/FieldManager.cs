@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Central.Linq
 {
@@ -150,9 +152,9 @@ namespace Central.Linq
         /// </returns>
         public override int GetHashCode()
         {
-            // PredicateDefinition and FieldDefinitions are dereferenced, so this expects both to
-            // be set. The collection contributes its reference hash, not a hash of its contents.
-            return PredicateDefinition.GetHashCode() ^ FieldDefinitions.GetHashCode();
+            // Either may be unset. The fields add their count, not their order, so managers that
+            // Equals finds equal hash alike.
+            return (PredicateDefinition == null ? 0 : PredicateDefinition.GetHashCode()) ^ Count;
         }
 
         /// <summary>
@@ -256,16 +258,19 @@ namespace Central.Linq
                 {
                     foreach (FieldDefinition f in FieldDefinitions)
                     {
+                        // Each field numbers its placeholders from @0, so they are shifted by the
+                        // count of the values placed before it.
+                        string select = Regex.Replace(f.Predicate.Select, "@\\d+", match => "@" + (Int32.Parse(match.Value.Substring(1), CultureInfo.InvariantCulture) + index));
                         if (!first)
                         {
                             // The first field is written without a leading separator and every
                             // later one is prefixed with ", ", for example "A, B AS C".
-                            tmpString = f.Predicate.Select;
+                            tmpString = select;
                             first = true;
                         }
                         else
                         {
-                            tmpString = ", " + f.Predicate.Select;
+                            tmpString = ", " + select;
                         }
 
                         if (f.Values != null)

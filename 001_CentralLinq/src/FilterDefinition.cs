@@ -193,9 +193,8 @@ namespace Central.Linq
             }
 
             // The id is left out of equality, so two filters with the same name, operator and
-            // value are equal even with different ids. Name is dereferenced on the other instance,
-            // so it must be set.
-            return other.Name.Equals(Name) && other.Operator.Equals(Operator) && ((other.Value == null && Value == null) || (other.Value != null && Value != null && other.Value.Equals(Value)));
+            // value are equal even with different ids. An unset name equals only an unset one.
+            return string.Equals(other.Name, Name) && other.Operator.Equals(Operator) && ((other.Value == null && Value == null) || (other.Value != null && Value != null && other.Value.Equals(Value)));
         }
 
         /// <summary>
@@ -207,8 +206,8 @@ namespace Central.Linq
         public override int GetHashCode()
         {
             // The hash uses the same members as equality and leaves out the id, so equal filters
-            // always hash alike. Name must be set here, or the hash call fails.
-            int hashName = Name.GetHashCode();
+            // always hash alike. An unset name hashes as an empty one.
+            int hashName = (Name ?? string.Empty).GetHashCode();
             int hashOperator = Operator.GetHashCode();
             int hashValue = 0;
             if (Value != null)

@@ -219,10 +219,9 @@ namespace Central.Linq
         /// </returns>
         public override int GetHashCode()
         {
-            // PredicateDefinition, FilterDefinitions and ChildFilterDefinitions are all
-            // dereferenced here, so each must be set. The collections contribute reference hashes,
-            // not content hashes.
-            return LogicalOperator.GetHashCode() ^ PredicateDefinition.GetHashCode() ^ FilterDefinitions.GetHashCode() ^ ChildFilterDefinitions.GetHashCode();
+            // Any part may be unset. The collections add their counts, not their order, so
+            // managers that Equals finds equal hash alike.
+            return LogicalOperator.GetHashCode() ^ (PredicateDefinition == null ? 0 : PredicateDefinition.GetHashCode()) ^ Count;
         }
 
         /// <summary>
@@ -456,6 +455,12 @@ namespace Central.Linq
                             // The child numbers its placeholders from the current index, so its
                             // values continue the parent's sequence.
                             FilterPredicate filterPredicate = filter.GeneratePredicate(indexPar);
+                            // A child holding only empty managers counts but gives no text.
+                            if (string.IsNullOrEmpty(filterPredicate.Where))
+                            {
+                                continue;
+                            }
+
                             if (sbAux.Length == 0)
                             {
                                 predicate = "(" + filterPredicate.Where + ")";

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
+using System.Linq;
 
 namespace Central.Linq
 {
@@ -91,10 +92,9 @@ namespace Central.Linq
                 return false;
             }
 
-            // Values are compared with Collection.Equals, which by default means the same
-            // instance, not equal contents. Where and Values are dereferenced on the other
-            // instance, so both must be set.
-            return other.Where.Equals(Where) && other.Values.Equals(Values);
+            // Values are compared by their contents in order; an unset Where or Values equals an
+            // unset or empty one.
+            return string.Equals(other.Where, Where) && other.Count == Count && (Count == 0 || other.Values.SequenceEqual(Values));
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Central.Linq
         /// </returns>
         public override int GetHashCode()
         {
-            return Where.GetHashCode() ^ Values.GetHashCode();
+            return (Where ?? string.Empty).GetHashCode() ^ Count;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
+using System.Linq;
 
 namespace Central.Linq
 {
@@ -102,11 +103,9 @@ namespace Central.Linq
                 return false;
             }
 
-            // Values are compared with Collection.Equals, which by default means the same
-            // collection instance, so two predicates holding equal values in different collections
-            // are not equal. Select and Values are dereferenced on the other instance, so both
-            // must be set.
-            return other.Select.Equals(Select) && other.Values.Equals(Values);
+            // Values are compared by their contents in order; an unset Select or Values equals an
+            // unset or empty one.
+            return string.Equals(other.Select, Select) && other.Count == Count && (Count == 0 || other.Values.SequenceEqual(Values));
         }
 
         /// <summary>
@@ -117,8 +116,7 @@ namespace Central.Linq
         /// </returns>
         public override int GetHashCode()
         {
-            // Select and Values must both be set here, or the hash call fails on null.
-            return Select.GetHashCode() ^ Values.GetHashCode();
+            return (Select ?? string.Empty).GetHashCode() ^ Count;
         }
     }
 }

@@ -73,6 +73,9 @@ namespace Central.Linq
             if (type == null)
                 return new AggregateFunction[] { AggregateFunction.None };
 
+            // A nullable column offers the totals of its underlying type.
+            type = Nullable.GetUnderlyingType(type) ?? type;
+
             // Strings, dates and time spans can be ordered but not summed or averaged, so only Min
             // and Max apply.
             if (type == typeof(string) || type == typeof(DateTime) || type == typeof(TimeSpan))
