@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using Central.Linq;
 using Central.Linq.Mvc;
 using Xunit;
@@ -117,6 +118,9 @@ namespace Central.Tests
             Assert.True(store.DeleteFilter("ann", "Products", "Index", mine.Id.ToString()));
             Assert.False(store.DeleteFilter("ann", "Products", "Index", Guid.NewGuid().ToString()));
             Assert.Equal("Qty", store.Filters("ann", "Products", "Index").ActionFilters.Single().Name);
+
+            Parallel.For(0, 2000, i => store.Add("visitor" + (i % 20), "Products", "Index", new FilterDefinition("Qty", FilterOperator.IsLessThan, i)));
+            Assert.All(Enumerable.Range(0, 20), v => Assert.Equal(100, store.Filters("visitor" + v, "Products", "Index").ActionFilters.Count));
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace Central.Linq.Mvc
             // another visitor key.
             _userName = SetUserName();
 
-            if (ViewData["queryable_controller"] != null && ViewData["queryable_action"] != null)
+            if (TempData["queryable_controller"] != null && TempData["queryable_action"] != null)
             {
                 _controllerName = TempData["queryable_controller"].ToString();
                 _actionName = TempData["queryable_action"].ToString();

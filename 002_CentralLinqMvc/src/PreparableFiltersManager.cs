@@ -6,7 +6,7 @@ using System.Linq;
 namespace Central.Linq.Mvc
 {
     /// <summary>
-    /// Holds every visitor's filters in a plain list with no locking, keyed by visitor, controller
+    /// Holds every visitor's filters in a list locked for each call, keyed by visitor, controller
     /// and action, all compared without regard to case.
     /// </summary>
     public sealed class PreparableFiltersManager
@@ -23,12 +23,18 @@ namespace Central.Linq.Mvc
         /// </summary>
         public void Add(PreparableFilters filters)
         {
-            _items.Add(filters);
+            lock (_items)
+            {
+                _items.Add(filters);
+            }
         }
 
         public void Add(string userName, string controllerName, string actionName, IList<FilterDefinition> filters)
         {
-            _items.Add(new PreparableFilters(userName, controllerName, actionName, filters));
+            lock (_items)
+            {
+                _items.Add(new PreparableFilters(userName, controllerName, actionName, filters));
+            }
         }
 
         /// <summary>
@@ -37,24 +43,29 @@ namespace Central.Linq.Mvc
         /// </summary>
         public void Add(string userName, string controllerName, string actionName, FilterDefinition filter)
         {
-
-            var itemFilters = Filters(userName, controllerName, actionName);
-
-            if (itemFilters != null)
+            lock (_items)
             {
-                itemFilters.ActionFilters.Add(filter);
-            }else
-            {
-                var newInstanceFilters = new PreparableFilters(userName, controllerName, actionName);
-                newInstanceFilters.ActionFilters.Add(filter);
-                _items.Add(newInstanceFilters);
+                var itemFilters = Filters(userName, controllerName, actionName);
+
+                if (itemFilters != null)
+                {
+                    itemFilters.ActionFilters.Add(filter);
+                }else
+                {
+                    var newInstanceFilters = new PreparableFilters(userName, controllerName, actionName);
+                    newInstanceFilters.ActionFilters.Add(filter);
+                    _items.Add(newInstanceFilters);
+                }
             }
         }
 
         public PreparableFilters Filters(string userName, string controllerName, string actionName)
         {
-            var item = _items.SingleOrDefault(x => x.UserName.Equals(userName, StringComparison.InvariantCultureIgnoreCase) && x.ActionName.Equals(actionName, StringComparison.InvariantCultureIgnoreCase) && x.ControllerName.Equals(controllerName, StringComparison.InvariantCultureIgnoreCase));
-            return item;
+            lock (_items)
+            {
+                var item = _items.SingleOrDefault(x => x.UserName.Equals(userName, StringComparison.InvariantCultureIgnoreCase) && x.ActionName.Equals(actionName, StringComparison.InvariantCultureIgnoreCase) && x.ControllerName.Equals(controllerName, StringComparison.InvariantCultureIgnoreCase));
+                return item;
+            }
         }
 
         /// <summary>
@@ -64,18 +75,21 @@ namespace Central.Linq.Mvc
         public bool DeleteFilter(string userName, string controllerName, string actionName, string id)
         {
             var _id = Guid.Parse(id);
-            var itemFilters = Filters(userName, controllerName, actionName);
-            if (itemFilters == null)
+            lock (_items)
             {
+                var itemFilters = Filters(userName, controllerName, actionName);
+                if (itemFilters == null)
+                {
+                    return false;
+                }
+                var filter = itemFilters.ActionFilters.SingleOrDefault(x => x.Id.Equals(_id));
+                if (filter != null)
+                {
+                    itemFilters.ActionFilters.Remove(filter);
+                    return true;
+                }
                 return false;
             }
-            var filter = itemFilters.ActionFilters.SingleOrDefault(x => x.Id.Equals(_id));
-            if (filter != null)
-            {
-                itemFilters.ActionFilters.Remove(filter);
-                return true;
-            }
-            return false;
 
         }
     }
