@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using Central.Linq.Mvc;
 
@@ -33,6 +34,19 @@ namespace Central.Tests
                 new Product { Id = 5, Name = "lamp", City = "Oslo", Price = 4m, Qty = 6, Added = new DateTime(2026, 5, 1), InStock = true }
             }.AsQueryable();
         }
+    }
+
+    public enum Kind
+    {
+        [Display(Name = "Простой")]
+        Plain,
+        [Display(Name = "Особый", ResourceType = typeof(Order))]
+        Special
+    }
+
+    public class Order
+    {
+        public Kind Kind { get; set; }
     }
 
     public class Row

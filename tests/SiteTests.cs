@@ -9,7 +9,10 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Web;
+using System.Web.Mvc;
 using System.Xml.Linq;
+using Calabonga.Mvc.Extensions;
 using Xunit;
 
 namespace Central.Tests
@@ -202,6 +205,18 @@ namespace Central.Tests
             Assert.Contains("<p class=\"description\">Цена за килограмм в евро</p>", page);
             Assert.Matches("<select id=\"Status\" name=\"Status\"><option value=\"OnSale\">В продаже</option>\\s*<option selected=\"selected\" value=\"Expected\">Ожидается</option>", page);
             Assert.Contains("(Продаётся ли товар сейчас)", page);
+
+            Assert.Equal("<select id=\"Kind\" name=\"Kind\"><option value=\"Plain\">Простой</option>\n<option value=\"Special\">Special</option>\n</select>", KindDropDown(null));
+            Assert.Contains("<option selected=\"selected\" value=\"Special\">", KindDropDown(new Order { Kind = Kind.Special }));
+        }
+
+        private static string KindDropDown(Order order)
+        {
+            var writer = new StringWriter();
+            var http = new HttpContextWrapper(new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(writer)));
+            var viewData = new ViewDataDictionary<Order>(order);
+            var view = new ViewContext(new ControllerContext { HttpContext = http }, new WebFormView(new ControllerContext(), "view"), viewData, new TempDataDictionary(), writer);
+            return new HtmlHelper<Order>(view, new ViewPage { ViewData = viewData }).EnumDropDownListFor(m => m.Kind).ToString();
         }
 
         [Fact]
@@ -266,6 +281,7 @@ namespace Central.Tests
             Assert.Contains("<Query>APR</Query><Section><Item><Text>Apricot</Text><Description>2.50</Description><Url>/Products/Details/2</Url></Item></Section>", matches);
             Assert.DoesNotContain("Apple", matches);
             Assert.Contains("<Section><Item><Text>введите еще буковку...</Text></Item></Section>", tooShort);
+            Assert.Equal("fig & date", XDocument.Parse(Get(site.Visitor(), "/Products/Suggest?text=" + Uri.EscapeDataString("fig & date"))).Root.Elements().First().Value);
         }
     }
 }

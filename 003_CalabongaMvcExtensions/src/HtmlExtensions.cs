@@ -431,7 +431,7 @@ namespace Calabonga.Mvc.Extensions {
 
                 if (displayAttribute != null) {
                     if (displayAttribute.ResourceType != null) {
-                        var value = htmlHelper.ViewContext.HttpContext.GetGlobalResourceObject(displayAttribute.ResourceType.Name, name).ToString();
+                        var value = htmlHelper.ViewContext.HttpContext.GetGlobalResourceObject(displayAttribute.ResourceType.Name, name) as string;
                         if (!string.IsNullOrEmpty(value)) {
                             displayName = value;
                         }
@@ -448,7 +448,7 @@ namespace Calabonga.Mvc.Extensions {
             var selectList = values.Select(e => new SelectListItem {
                 Text = displayNames[e.ToString()],
                 Value = e.ToString(),
-                Selected = e.ToString() == metadata.Model.ToString()
+                Selected = e.ToString() == Convert.ToString(metadata.Model)
             });
             return htmlHelper.DropDownListFor(expression, selectList);
         }

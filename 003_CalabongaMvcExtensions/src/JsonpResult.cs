@@ -35,7 +35,8 @@ namespace Calabonga.Mvc.Extensions
                 response.StatusCode = 400;
                 return;
             }
-            string write = string.Format("{0}({1})", callback, serializer.Serialize(_obj));
+            // With no callback the JSON is written as it is.
+            string write = string.IsNullOrEmpty(callback) ? serializer.Serialize(_obj) : string.Format("{0}({1})", callback, serializer.Serialize(_obj));
             response.ContentType = "application/json";
             response.Write(write);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Web.Mvc;
 
@@ -50,16 +51,16 @@ namespace Calabonga.Mvc.Extensions
                         "<SearchSuggestion  xmlns=\"http://schemas.microsoft.com/Search/2008/suggestions\">");
                     if (txt.Length > 2)
                     {
-                        stringBuilder.Append("<Query>" + txt + "</Query>");
+                        stringBuilder.Append("<Query>" + SecurityElement.Escape(txt) + "</Query>");
                         stringBuilder.Append("<Section>");
                         foreach (var item in _items.Where(x => x.Title.IndexOf(_term, StringComparison.OrdinalIgnoreCase) >= 0))
-                            stringBuilder.Append("<Item><Text>" + item.Title + "</Text><Description>" + item.Description +
-                                                 "</Description><Url>" + item.Url + "</Url></Item>");
+                            stringBuilder.Append("<Item><Text>" + SecurityElement.Escape(item.Title) + "</Text><Description>" + SecurityElement.Escape(item.Description) +
+                                                 "</Description><Url>" + SecurityElement.Escape(item.Url) + "</Url></Item>");
                         stringBuilder.Append("</Section>");
                     }
                     else
                     {
-                        stringBuilder.Append("<Query>" + txt + "</Query>");
+                        stringBuilder.Append("<Query>" + SecurityElement.Escape(txt) + "</Query>");
                         stringBuilder.Append("<Section>");
                         stringBuilder.Append("<Item><Text>введите еще буковку...</Text></Item>");
                         stringBuilder.Append("</Section>");
@@ -70,7 +71,8 @@ namespace Calabonga.Mvc.Extensions
             }
             catch
             {
-                const string errMsg = "document.write('<div style='text-align:center; color:#ccc;'>Извините, ошибка загрузки.</div>');";
+                const string errMsg = "document.write('<div style=\"text-align:center; color:#ccc;\">Извините, ошибка загрузки.</div>');";
+                response.ContentType = "text/javascript";
                 response.Write(errMsg);
             }
         }
